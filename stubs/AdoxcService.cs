@@ -33,6 +33,12 @@ namespace AdoxcService
                 while (true)
                 {
                     var cContext = cListener.GetContext();
+                    if (cContext.Request.Url.AbsolutePath.TrimEnd('/') != "/JaldeFenAdox/AdoxcService.svc/QueryTable")
+                    {
+                        cContext.Response.StatusCode = 404;
+                        cContext.Response.Close();
+                        continue;
+                    }
                     var cResponse = new AdoxcResponse();
                     try
                     {
