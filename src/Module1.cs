@@ -80,6 +80,7 @@ namespace Test.AdoxcWCF
             {
                 cErrorMsg = "Error!";
             }
+            response.Dispose();
 
             string strError = string.Empty;
             string strResultValue = string.Empty;
@@ -100,7 +101,7 @@ namespace Test.AdoxcWCF
             }
 
             // A server error text takes priority, and no table is built from ResultValue.
-            if (strError.Length > 0)
+            if (!string.IsNullOrEmpty(strError))
             {
                 var ex = new Exception(strError);
                 throw ex;

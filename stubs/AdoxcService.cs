@@ -39,7 +39,8 @@ namespace AdoxcService
                         cContext.Response.Close();
                         continue;
                     }
-                    var cResponse = new AdoxcResponse();
+                    // Like the service, Error is null unless the query fails.
+                    var cResponse = new AdoxcResponse { Error = null };
                     try
                     {
                         var cRequest = JsonConvert.DeserializeObject<AdoxcRequest>(new StreamReader(cContext.Request.InputStream).ReadToEnd());
