@@ -49,13 +49,12 @@ namespace Test.AdoxcWCF
 
         static internal DataTable GetDataFromJaldeFen(string str_JaldeFenServer, string str_SQL)
         {
-            string formatSQL = str_SQL;
             string requestUri = string.Format("http://{0}/JaldeFenAdox/AdoxcService.svc/QueryTable", str_JaldeFenServer);
 
             DataTable dt = new DataTable();
 
             // Only FormatSQL is sent. TableNames stays null and is serialized as null.
-            var cContent = new StringContent(JsonConvert.SerializeObject(new AdoxcRequest { FormatSQL = formatSQL }),
+            var cContent = new StringContent(JsonConvert.SerializeObject(new AdoxcRequest { FormatSQL = str_SQL }),
                                       Encoding.UTF8,
                                       "application/json");
 
@@ -103,8 +102,7 @@ namespace Test.AdoxcWCF
             // A server error text takes priority, and no table is built from ResultValue.
             if (!string.IsNullOrEmpty(strError))
             {
-                var ex = new Exception(strError);
-                throw ex;
+                throw new Exception(strError);
             }
 
             // An empty ResultValue yields an empty DataTable with no columns, not an exception.
