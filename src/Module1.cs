@@ -87,9 +87,9 @@ namespace Test.AdoxcWCF
             {
                 // A body of literal "null" deserializes to null, and the next line would throw
                 // NullReferenceException.
-                AdoxcResponse pARSResponse = JsonConvert.DeserializeObject<AdoxcResponse>(cResult);
-                strError = pARSResponse.Error;
-                strResultValue = pARSResponse.ResultValue;
+                AdoxcResponse cAdoxcResponse = JsonConvert.DeserializeObject<AdoxcResponse>(cResult);
+                strError = cAdoxcResponse.Error;
+                strResultValue = cAdoxcResponse.ResultValue;
             }
             else
             {
